@@ -384,10 +384,12 @@ namespace MappeSismiche
 		}
 		/// <summary>
 		/// Accepts two layouts: a document element "root" whose first child is read, or that node
-		/// itself. A "progetto" node is read field by field, and a "ParCalcolo" node is handed to
-		/// xml_read. Absent nodes leave the current values, so defaults or earlier values survive.
-		/// Returns false for a missing file or any exception, but fields assigned before the
-		/// exception keep their new values.
+		/// itself. A "progetto" node is read field by field from its own child elements, and a
+		/// "ParCalcolo" or "ParametriINGV" node (the element xml_write writes, which salva_dati saves)
+		/// is handed to xml_read. A node of any other name is skipped and still returns true. Absent
+		/// fields leave the current values, so defaults or earlier values survive. Returns false for
+		/// a missing file or any exception, but fields assigned before the exception keep their new
+		/// values.
 		/// </summary>
 		private bool ParamSismici_read_from_file_xml(string filedat, ref clParametriINGV ParSismici)
 		{
@@ -413,6 +415,8 @@ namespace MappeSismiche
 				if (root == null) root = root1;
 				if (root.Name == "progetto")
 				{
+					// The paths below start at "progetto/", so they are taken from its parent.
+					root = root.ParentNode;
 					XmlNode nodepar = root.SelectSingleNode("progetto/latitudine");
 					if (nodepar != null) ParSismici.latitudine = clFunctionsGen.func_converti_string_to_db(nodepar.InnerText);
 					nodepar = root.SelectSingleNode("progetto/longitudine");
@@ -475,7 +479,7 @@ namespace MappeSismiche
 					nodepar = root.SelectSingleNode("progetto/T1");
 					if (nodepar != null) ParSismici.T1 = clFunctionsGen.func_converti_string_to_int(nodepar.InnerText);
 				}
-				else if (root.Name == "ParCalcolo")
+				else if (root.Name == "ParCalcolo" || root.Name == "ParametriINGV")
 				{
 					ParSismici.xml_read(root);
 				}
@@ -592,7 +596,7 @@ namespace MappeSismiche
 			}
 			if (link == "")
 			{
-				link = "https://www.seismic-maps.example/public/app/ingv/mappa.php?";
+				link = System.Configuration.ConfigurationManager.AppSettings["sito_mappe_sismiche"] + "mappa.php?";
 				link = link + "lat=" + latS.Replace(",", ".");
 				link = link + "&lon=" + lonS.Replace(",", ".");
 				link = link + "&Vn=" + clFunctionsGen.kf_format_str_number(ParametriSismici.Vn.ToString());
@@ -641,7 +645,7 @@ namespace MappeSismiche
 				errpos = 3;
 				string isola = WB1_get_element_byID_innertext("isola", "value");
 				errpos = 4;
-				link1 = "https://www.seismic-maps.example/public/app/ingv/calcoladati.php?";
+				link1 = System.Configuration.ConfigurationManager.AppSettings["sito_mappe_sismiche"] + "calcoladati.php?";
 				link1 = link1 + "lat=" + ParametriSismici.latitudine.ToString().Replace(",", ".");
 				link1 = link1 + "&lon=" + ParametriSismici.longitudine.ToString().Replace(",", ".");
 				link1 = link1 + "&Vr=" + ParametriSismici.Vr.ToString();
