@@ -542,7 +542,7 @@ namespace MappeSismiche
                 clParametriINGV ParCalcoloXX = new clParametriINGV();
                 XmlDocument XMLDocID = new XmlDocument();
                 ParCalcoloXX.xml_read(Parcalcolo.xml_write(ref XMLDocID));
-                if (Parcalcolo.MatrixParSis[nspettro, 0]==0)
+                if (Parcalcolo.MatrixParSis[0, 0]==0)
                 {
                          MessageBox.Show("Attenzione! Impossibile calcolare i valori dello spettro:\n dati mappe sismiche non caricati.\n\n"+ "Accedere alla gestione delle 'mappe sismiche INGV' per caricare i dati", "parametri spettri", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return new double[] {0,0 };
