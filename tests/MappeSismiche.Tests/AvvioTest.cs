@@ -7,13 +7,6 @@ namespace MappeSismiche.Tests
     [Collection("finestra")]
     public class AvvioTest
     {
-        static string cartella_nuova()
-        {
-            string cartella = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(cartella);
-            return cartella;
-        }
-
         [Fact]
         public void Avvio_demo_titolo_salvataggio_rifiutato_e_chiusura()
         {

@@ -20,13 +20,6 @@ namespace MappeSismiche.Tests
             documento.Save(file);
         }
 
-        static string cartella_nuova()
-        {
-            string cartella = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(cartella);
-            return cartella;
-        }
-
         [Fact]
         public void File_ParametriINGV_in_temp_e_da_riga_di_comando()
         {

@@ -86,6 +86,13 @@ namespace MappeSismiche.Tests
                 n => n.Text.Substring(0, n.Text.IndexOf(": ")), n => n.Text.Substring(n.Text.IndexOf(": ") + 2)));
         }
 
+        public static string cartella_nuova()
+        {
+            string cartella = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(cartella);
+            return cartella;
+        }
+
         public static double numero(string testo)
         {
             return clFunctionsGen.func_converti_string_to_db(testo);
