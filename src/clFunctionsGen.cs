@@ -14,11 +14,10 @@ namespace MappeSismiche
         // funzione che determino il separatore decimale
         public static string Separatore_decimale()
         {
-            // Stays empty if the current culture formats zero without either separator, which is
-            // what 0 does in common cultures.
+            // Formats 0.5 under the current culture and takes the separator it shows.
             string s = "";
 
-            double d = 0;
+            double d = 0.5;
 
             if (d.ToString().Contains(",")) s = ",";
             if (d.ToString().Contains(".")) s = ".";

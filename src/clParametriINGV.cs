@@ -390,11 +390,11 @@ namespace MappeSismiche
             {
                 if(Tr<10) Tr = 10;
                 // Below 30 years the grid values are scaled linearly toward zero, with Tr clamped
-                // at 10. Example: Tr = 20 gives a factor of (30-20)/30 = 0.333. With limit_30
+                // at 10. Example: Tr = 20 gives a factor of 20/30 = 0.667. With limit_30
                 // true, the column-0 values are kept unchanged for any Tr up to 30.
-                agg = agg * (30.0 - Tr) / 30.0;
-                F0 = F0 * (30.0 - Tr) / 30.0;
-                Tcstar = Tcstar * (30.0 - Tr) / 30.0;
+                agg = agg * Tr / 30.0;
+                F0 = F0 * Tr / 30.0;
+                Tcstar = Tcstar * Tr / 30.0;
             }
             // Exact grid periods are read directly from their column. Non-integer values are
             // compared exactly, so a Tr such as 50.0000001 falls to the interpolation blocks
@@ -1192,8 +1192,8 @@ namespace MappeSismiche
             {
                 try
                 {
-                    // The matrix is replaced before parsing, so a failure partway through leaves
-                    // the remaining cells at zero.
+                    // The matrix is replaced before parsing, so a failure partway through, such as
+                    // a row shorter than the first, leaves the remaining cells at zero and is shown.
                     MatrixParSis = new Double[xxN.SelectNodes("row").Count, xxN.SelectSingleNode("row").SelectNodes("col").Count];
                     for (int i = 0; i < MatrixParSis.GetLength(0); i++)
                     {
@@ -1203,7 +1203,10 @@ namespace MappeSismiche
                         }
                     }
                 }
-                catch { }
+                catch (System.Exception ex)
+                {
+                    MessageBox.Show("Impossibile caricare correttamente i dati di calcolo.\n Errore in fase di lettura.\n\n" + ex.Message);
+                }
             }
         }
         /// <summary>

@@ -427,7 +427,7 @@ namespace MappeSismiche
             }
             else
             {
-                if (T <= Tb) Sed = Adim * ((double)T / Tb + 1 / (eta * F0Cc) * (1 - (double)T / Tb));
+                if (T <= Tb) Sed = Adim * ((double)T / Tb + 1 / (eta * SsCc) * (1 - (double)T / Tb));
                 if (T > Tb && T <= Tc) Sed = Adim;
                 if (T > Tc && T <= Td) Sed = Adim * Tc / (double)T;
                 if (T > Td) Sed = Adim * Tc * Td / (double)(T * T);
@@ -524,13 +524,15 @@ namespace MappeSismiche
                 agg_Test = spettro_Trx + Delta_Tr;
                 agg_Low = agg_Test;
                 agg_Sup = Test_Sup;
-            // A coefficient below 1 needs a shorter return period: search between 30 and Tr-50.
+            // A coefficient below 1 needs a shorter return period: search between 30 and Tr-50,
+            // or from halfway between 30 and Tr when Tr-50 is not above 30.
             // Otherwise search between Tr+50 and 2475.
             if (coeffx<1)
             {
                 agg_Test = spettro_Trx - Delta_Tr;
                 agg_Low = agg_Inf;
                 agg_Sup = agg_Test;
+                if (agg_Test <= agg_Inf) { agg_Sup = spettro_Trx; agg_Test = 0.5 * (agg_Inf + spettro_Trx); }
                 }
               
                 
@@ -551,9 +553,9 @@ namespace MappeSismiche
 
                 // Bisection on return period: a spectral value above the target moves the upper
                 // bound down, otherwise the lower bound up. It stops when within 0.005 of the
-                // target, after 100 iterations, or when the test period leaves the open range 30
-                // to 2475.
-                while (agg_Test > agg_Inf && agg_Test < Test_Sup)
+                // target, after 100 iterations, or when the test period leaves the range 30
+                // to 2475 (30 included).
+                while (agg_Test >= agg_Inf && agg_Test < Test_Sup)
                 {
 
                     interno_loop++;
@@ -591,11 +593,12 @@ namespace MappeSismiche
                 agg_Test = 0.5 * (agg_Sup + agg_Low);
                 }
                 // If the search ended at or below 30 years and the spectrum still exceeds the
-                // target, the period is scaled down linearly and floored at 10. Example: target
-                // 0.1, spectrum 0.2 gives 30*0.5 = 15.
+                // target, the period is scaled down linearly and floored at 10, and the PGA is
+                // taken at that period. Example: target 0.1, spectrum 0.2 gives 30*0.5 = 15.
                 if (agg_Test <= 30 && Sedxx < SpettroTr) {
                     agg_Test = agg_Inf * Sedxx / SpettroTr;
                     agg_Test = Math.Max(10, agg_Test);
+                    PGA0 = ParCalcoloXX.Calcola_param_sismici_da_Tr(agg_Test, false)["agg"];
                 }
                 
                 spettro_Trx = agg_Test;

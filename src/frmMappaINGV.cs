@@ -71,7 +71,7 @@ namespace MappeSismiche
 				// restores fields the command line split at spaces. Example: args {"C:\Dati",
 				// "Prog|file.xml|Legno"} become "C:\Dati Prog|file.xml|Legno ", then the fields
 				// "C:\Dati Prog", "file.xml" and "Legno ". The fields are: 0 destination folder, 1
-				// data file name, 2 parent program, 3 authorisation code.
+				// data file name, 2 parent program, 3 authorisation code, 4 save copy name.
 				string[] args2 = args_xx.Split('|');
 				if (modetest)
 				{
@@ -112,7 +112,7 @@ namespace MappeSismiche
 				}
 				if (args2.Length >= 5)
 				{
-					FileNameSave = args2[1].Trim();
+					FileNameSave = args2[4].Trim();
 					if (!Directory.Exists(PathDest))
 					{
 						FileNameSave = "";
@@ -272,7 +272,9 @@ namespace MappeSismiche
 				}
 				wB1.CoreWebView2.Navigate(link);
 				step = 1000;
+				wB1.NavigationCompleted -= WB1_NavigationCompleted;
 				wB1.NavigationCompleted += WB1_NavigationCompleted;
+				wB1.CoreWebView2.DOMContentLoaded -= CoreWebView2_DOMContentLoaded_2;
 				wB1.CoreWebView2.DOMContentLoaded += CoreWebView2_DOMContentLoaded_2;
 				return 1;
 			}
@@ -339,7 +341,9 @@ namespace MappeSismiche
 					System.Threading.Thread.Sleep(10);
 				}
 				wB2.CoreWebView2.Navigate(link);
+				wB2.NavigationCompleted -= WB2_NavigationCompleted;
 				wB2.NavigationCompleted += WB2_NavigationCompleted;
+				wB2.CoreWebView2.DOMContentLoaded -= CoreWebView2_DOMContentLoaded_1;
 				wB2.CoreWebView2.DOMContentLoaded += CoreWebView2_DOMContentLoaded_1;
 				return 1;
 			}
@@ -584,14 +588,14 @@ namespace MappeSismiche
 			string latS = clFunctionsGen.kf_format_str_number(lat.ToString());
 			double lon = ParametriSismici.longitudine;
 			string lonS = clFunctionsGen.kf_format_str_number(lon.ToString());
-			using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("ixraVel.exe"))
+			using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION"))
 			{
-				key.SetValue("ixraVel.exe", "10001");
+				key.SetValue("ixraVel.exe", 10001);
 				key.Close();
 			}
-			using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("ixraVel.vshost.exe"))
+			using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION"))
 			{
-				key.SetValue("ixraVel.vshost.exe", "10001");
+				key.SetValue("ixraVel.vshost.exe", 10001);
 				key.Close();
 			}
 			if (link == "")
@@ -1174,7 +1178,7 @@ namespace MappeSismiche
 		/// <summary>
 		/// Synchronous wrapper for UI-thread callers. It pumps messages for up to about 10 s so the
 		/// awaited ExecuteScriptAsync can complete on this thread, then reads Result. Returns ""
-		/// when the control is not initialised or the read fails.
+		/// when the control is not initialised, the script has not ended by then, or the read fails.
 		/// </summary>
 		public string WB1_get_element_byID_innertext(string ID, string tipodata)
 		{
@@ -1190,6 +1194,7 @@ namespace MappeSismiche
 						System.Windows.Forms.Application.DoEvents();
 						System.Threading.Thread.Sleep(10);
 					}
+					if (!taskr.IsCompleted) return "";
 					valret = taskr.Result.ToString().Replace("\"", "").Replace("\\", "");
 				}
 				catch (Exception ex)
@@ -1243,6 +1248,7 @@ namespace MappeSismiche
 						System.Windows.Forms.Application.DoEvents();
 						System.Threading.Thread.Sleep(10);
 					}
+					if (!taskr.IsCompleted) return "";
 					retT = taskr.Result.ToString().Replace("\"", "").Replace("\\", "");
 				}
 				catch (Exception ex)

@@ -40,12 +40,13 @@ namespace MappeSismiche.Tests
             Assert.Equal(0.11 * Math.Pow(0.2 / 0.11, esponente), tra["agg"], 9);
             Assert.Equal(2.58 * Math.Pow(2.6 / 2.58, esponente), tra["F0"], 9);
             Assert.Equal(0.32 * Math.Pow(0.33 / 0.32, esponente), tra["Tcstar"], 9);
-            // Below 30 the first column is scaled by (30 - Tr)/30, Tr no lower than 10, unless limit_30.
+            // Below 30 the first column is scaled by Tr/30, Tr no lower than 10, unless limit_30.
+            Assert.Equal(0.05, par.Calcola_param_sismici_da_Tr(30, false)["agg"], 12);
             var sotto = par.Calcola_param_sismici_da_Tr(20, false);
-            Assert.Equal(0.05 / 3, sotto["agg"], 12);
-            Assert.Equal(2.5 / 3, sotto["F0"], 12);
-            Assert.Equal(0.1, sotto["Tcstar"], 12);
-            Assert.Equal(0.05 * 2 / 3, par.Calcola_param_sismici_da_Tr(5, false)["agg"], 12);
+            Assert.Equal(0.05 * 2 / 3, sotto["agg"], 12);
+            Assert.Equal(2.5 * 2 / 3, sotto["F0"], 12);
+            Assert.Equal(0.2, sotto["Tcstar"], 12);
+            Assert.Equal(0.05 / 3, par.Calcola_param_sismici_da_Tr(5, false)["agg"], 12);
             Assert.Equal(0.05, par.Calcola_param_sismici_da_Tr(20, true)["agg"]);
             var sopra = par.Calcola_param_sismici_da_Tr(3000, false);
             Assert.Equal(new[] { 0.35, 2.8, 0.4 }, new[] { sopra["agg"], sopra["F0"], sopra["Tcstar"] });

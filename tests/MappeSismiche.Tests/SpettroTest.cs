@@ -78,7 +78,9 @@ namespace MappeSismiche.Tests
             clParametriINGV par = parametri();
             // SLV: Fv = 1.35*F0*sqrt(ag), plateau ag*Fv; corners 0.05, 0.15, 1 s.
             double plateau = 0.2 * 1.35 * 2.6 * Math.Sqrt(0.2);
-            Assert.Equal(plateau / 2.6, par.spettro.Sed_verticale(0, 2, true, ref par), 9);
+            // Rising branch from ag at T = 0 to the plateau at Tb.
+            Assert.Equal(0.2, par.spettro.Sed_verticale(0, 2, true, ref par), 9);
+            Assert.Equal((0.2 + plateau) / 2, par.spettro.Sed_verticale(0.025, 2, true, ref par), 9);
             Assert.Equal(plateau, par.spettro.Sed_verticale(0.1, 2, true, ref par), 9);
             Assert.Equal(plateau * 0.15 / 0.5, par.spettro.Sed_verticale(0.5, 2, true, ref par), 9);
             Assert.Equal(plateau * 0.15 / 4, par.spettro.Sed_verticale(2, 2, true, ref par), 9);
@@ -99,6 +101,13 @@ namespace MappeSismiche.Tests
             Assert.InRange(ridotto[0], 0.09, 0.11);
             var valori = par.Calcola_param_sismici_da_Tr(ridotto[1], false);
             Assert.InRange(par.spettro.Sed_gen(0.2, ridotto[0], valori["Tcstar"], valori["F0"], true, ref par), 0.307, 0.317);
+
+            // Below 1 for the states at 50 and 30 years. SLD: 0.9 of ag*S*F0 = 0.18 lies between the
+            // map values at 30 (0.05*2.5*1.2) and 50 years. SLO: half of 0.15 scales 30 years to 15.
+            double[] sld = par.spettro.get_PGA_Tr(-1, new[] { 1, 0.9, 1, 1 }, 1, true, ref par, 4, 0.2);
+            Assert.InRange(sld[1], 30, 50);
+            Assert.InRange(sld[0], 0.05, 0.06);
+            Assert.Equal(new[] { 0.025, 15 }, par.spettro.get_PGA_Tr(-1, new[] { 0.5, 1, 1, 1 }, 0, true, ref par, 4, 0.2));
 
             esegui(() =>
             {
