@@ -591,10 +591,6 @@ namespace MappeSismiche
 			using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION"))
 			{
 				key.SetValue("ixraVel.exe", 10001);
-				key.Close();
-			}
-			using (RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION"))
-			{
 				key.SetValue("ixraVel.vshost.exe", 10001);
 				key.Close();
 			}
