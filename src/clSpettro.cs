@@ -477,27 +477,26 @@ namespace MappeSismiche
             }
             if (nspettro == 2) { agg = Parcalcolo.AgSLV; }
             if (nspettro == 3) { agg = Parcalcolo.AgSLC; }
-            double agg_verticale = 0;
+            double Tr_stato = 0;
             if (nspettro >= 0 && nspettro < 4)
             {
-                // The second result slot holds the return period of this limit state, despite the
-                // variable name.
-                agg_verticale = Parcalcolo.Tr[nspettro];
+                // The second result slot holds the return period of this limit state.
+                Tr_stato = Parcalcolo.Tr[nspettro];
             }
             if (arr_coeff_sic_sism == null)
             {
-                return new double[] {agg,agg_verticale};
+                return new double[] {agg,Tr_stato};
             }
             if ( arr_coeff_sic_sism.Length < 4)
             {
-                return new double[] { agg, agg_verticale };
+                return new double[] { agg, Tr_stato };
             }
           double coeffx = arr_coeff_sic_sism[nspettro];
             // A coefficient of exactly 1 needs no search; the map values for this limit state are
             // returned unchanged.
             if (coeffx == 1)
             {
-                return new double[] { agg, agg_verticale };
+                return new double[] { agg, Tr_stato };
             }
                 // The target is the given or elastic spectral value multiplied by the coefficient
                 // of this limit state.
@@ -509,30 +508,29 @@ namespace MappeSismiche
                 double Tcstar = Parcalcolo.Tcstar[nspettro];
                 double F0 = Parcalcolo.F0[nspettro];
                 double spettro_Trx = 0;
-                double[] Trs = new double[] { 30, 50, 72, 101, 140, 201, 475, 975, 2475 };
 
-                double agg_Test;
-                double agg_Sup;
-                double agg_Low;
-                double agg_Inf = 30;
+                double Tr_Test;
+                double Tr_Sup;
+                double Tr_Low;
+                double Tr_Inf = 30;
                 double Test_Sup = 2475, Delta_Tr = 50;
                 int max_loops = 100, interno_loop = 0;
                 double PGA0;
                 double SpettroTr = 0;
                 double Delta_PGA = 0.005, span;
                 spettro_Trx = Parcalcolo.Tr[nspettro];
-                agg_Test = spettro_Trx + Delta_Tr;
-                agg_Low = agg_Test;
-                agg_Sup = Test_Sup;
+                Tr_Test = spettro_Trx + Delta_Tr;
+                Tr_Low = Tr_Test;
+                Tr_Sup = Test_Sup;
             // A coefficient below 1 needs a shorter return period: search between 30 and Tr-50,
             // or from halfway between 30 and Tr when Tr-50 is not above 30.
             // Otherwise search between Tr+50 and 2475.
             if (coeffx<1)
             {
-                agg_Test = spettro_Trx - Delta_Tr;
-                agg_Low = agg_Inf;
-                agg_Sup = agg_Test;
-                if (agg_Test <= agg_Inf) { agg_Sup = spettro_Trx; agg_Test = 0.5 * (agg_Inf + spettro_Trx); }
+                Tr_Test = spettro_Trx - Delta_Tr;
+                Tr_Low = Tr_Inf;
+                Tr_Sup = Tr_Test;
+                if (Tr_Test <= Tr_Inf) { Tr_Sup = spettro_Trx; Tr_Test = 0.5 * (Tr_Inf + spettro_Trx); }
                 }
               
                 
@@ -549,13 +547,13 @@ namespace MappeSismiche
                          MessageBox.Show("Attenzione! Impossibile calcolare i valori dello spettro:\n dati mappe sismiche non caricati.\n\n"+ "Accedere alla gestione delle 'mappe sismiche INGV' per caricare i dati", "parametri spettri", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return new double[] {0,0 };
                 }
-                    PGA0 = ParCalcoloXX.Calcola_param_sismici_da_Tr(agg_Test, false)["agg"];
+                    PGA0 = ParCalcoloXX.Calcola_param_sismici_da_Tr(Tr_Test, false)["agg"];
 
                 // Bisection on return period: a spectral value above the target moves the upper
                 // bound down, otherwise the lower bound up. It stops when within 0.005 of the
                 // target, after 100 iterations, or when the test period leaves the range 30
                 // to 2475 (30 included).
-                while (agg_Test >= agg_Inf && agg_Test < Test_Sup)
+                while (Tr_Test >= Tr_Inf && Tr_Test < Test_Sup)
                 {
 
                     interno_loop++;
@@ -565,7 +563,7 @@ namespace MappeSismiche
                         break;
                     }
 
-                    Dictionary<string, double> trycalc = ParCalcoloXX.Calcola_param_sismici_da_Tr(agg_Test, false);
+                    Dictionary<string, double> trycalc = ParCalcoloXX.Calcola_param_sismici_da_Tr(Tr_Test, false);
                
                      PGA0 = trycalc["agg"];
                     Tcstar = trycalc["Tcstar"];
@@ -582,26 +580,26 @@ namespace MappeSismiche
                     if (span <= Delta_PGA) break;
                 if ( SpettroTr > Sedxx)
                 {
-                    agg_Sup = agg_Test;
+                    Tr_Sup = Tr_Test;
                 }
                 else
                 {
-                    agg_Low = agg_Test;
+                    Tr_Low = Tr_Test;
                 }
 
 
-                agg_Test = 0.5 * (agg_Sup + agg_Low);
+                Tr_Test = 0.5 * (Tr_Sup + Tr_Low);
                 }
                 // If the search ended at or below 30 years and the spectrum still exceeds the
                 // target, the period is scaled down linearly and floored at 10, and the PGA is
                 // taken at that period. Example: target 0.1, spectrum 0.2 gives 30*0.5 = 15.
-                if (agg_Test <= 30 && Sedxx < SpettroTr) {
-                    agg_Test = agg_Inf * Sedxx / SpettroTr;
-                    agg_Test = Math.Max(10, agg_Test);
-                    PGA0 = ParCalcoloXX.Calcola_param_sismici_da_Tr(agg_Test, false)["agg"];
+                if (Tr_Test <= Tr_Inf && Sedxx < SpettroTr) {
+                    Tr_Test = Tr_Inf * Sedxx / SpettroTr;
+                    Tr_Test = Math.Max(10, Tr_Test);
+                    PGA0 = ParCalcoloXX.Calcola_param_sismici_da_Tr(Tr_Test, false)["agg"];
                 }
                 
-                spettro_Trx = agg_Test;
+                spettro_Trx = Tr_Test;
                 resx[1] = spettro_Trx;
                    resx[0] = PGA0;
             
