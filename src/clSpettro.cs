@@ -20,10 +20,9 @@ namespace MappeSismiche
 
             int i = 0;
             double agx = 0;
-            double Tpx = 1;
+            double qfatt = 1;
             double etax = 1;
 
-            Tpx = 1;
             for (i = 0; i < 4; i++)
             {
                 switch (i)
@@ -36,39 +35,35 @@ namespace MappeSismiche
                         break;
                     // 1 =SLD
                     case 1:
-                        i = 1;
                         agx = ParCalcolo.AgSLD;
                         etax = ParCalcolo.eta;
                         break;
                     // 2=SLV
                     case 2:
-
-                        i = 2;
                         agx = ParCalcolo.AgSLV;
-                        Tpx = ParCalcolo.q;
+                        qfatt = ParCalcolo.q;
                         break;
                     // 3=SLC
                     case 3:
-                        i = 3;// SLC
                         agx = ParCalcolo.AgSLC;
-                        Tpx = ParCalcolo.q;
+                        qfatt = ParCalcolo.q;
                         break;
                     default:
                         etax = 1;
                         break; 
                 }
-                double StCcx = 0;
-                double agCc = 0;
-                double Se;
+                double Tcx = 0;
+                double Tbx = 0;
+                double Sartx;
                 double Sa;
                 double SaTd;
-                double endT = 0;
+                double Tdx = 0;
 
                 // Tc = Cc*Tc*, and Tb = Tc/3. Example: Cc 1.2, Tc* 0.3 gives Tc 0.36 and Tb 0.12.
-                StCcx = ParCalcolo.Cc[i] * ParCalcolo.Tcstar[i];
-                agCc = StCcx / 3;
+                Tcx = ParCalcolo.Cc[i] * ParCalcolo.Tcstar[i];
+                Tbx = Tcx / 3;
                 // Td = 4*ag + 1.6, so ag 0.25 gives Td 2.6 s.
-                endT = 4 * agx + 1.6;
+                Tdx = 4 * agx + 1.6;
 
                 // With tipo_dati 1, positive local-response values replace the computed corner
                 // periods, Ss and F0 one by one. Zero or negative values keep the computed ones.
@@ -76,41 +71,41 @@ namespace MappeSismiche
                 {
                     if (ParCalcolo.rsl_Tb[i] > 0)
                     {
-                        agCc = ParCalcolo.rsl_Tb[i];
+                        Tbx = ParCalcolo.rsl_Tb[i];
                     }
                     if (ParCalcolo.rsl_Tc[i] > 0)
                     {
-                        StCcx = ParCalcolo.rsl_Tc[i];
+                        Tcx = ParCalcolo.rsl_Tc[i];
                     }
                     if (ParCalcolo.rsl_Td[i] > 0)
                     {
-                        endT = ParCalcolo.rsl_Td[i];
+                        Tdx = ParCalcolo.rsl_Td[i];
                     }
                 }
                 ParCalcolo.calcola_Ss();
 
-                Se = ParCalcolo.Ss[i] * ParCalcolo.St;
+                Sartx = ParCalcolo.Ss[i] * ParCalcolo.St;
                 // Slots i+4 of Ss hold an override. A non-zero value there takes the place of the
                 // computed amplification.
                 if (ParCalcolo.Ss[i+4] != 0)
                 {
-                    Se = ParCalcolo.Ss[i + 4] * ParCalcolo.St;
+                    Sartx = ParCalcolo.Ss[i + 4] * ParCalcolo.St;
                 }
 
                 if (ParCalcolo.tipo_dati == 1)
                 {
                     if (ParCalcolo.rsl_Ss[i] > 0)
                     {
-                        Se = ParCalcolo.rsl_Ss[i];
+                        Sartx = ParCalcolo.rsl_Ss[i];
                     }
                 }
-                double F0CCx = ParCalcolo.F0[i];
+                double F0x = ParCalcolo.F0[i];
                                
                 if (ParCalcolo.tipo_dati == 1)
                 {
                     if (ParCalcolo.rsl_F0[i] > 0)
                     {
-                        F0CCx = ParCalcolo.rsl_F0[i];
+                        F0x = ParCalcolo.rsl_F0[i];
                         
                     }
                 }
@@ -118,12 +113,12 @@ namespace MappeSismiche
                 // Column 4 is the plateau value. For SLO and SLD it is divided by 1. For SLV and
                 // SLC it is divided by q while eta keeps its earlier value. Column 5 is the
                 // plateau value scaled by Tc/Td.
-                Sa = agx * Se * etax * F0CCx / Tpx;
-                SaTd = agx * Se * (etax / Tpx) * F0CCx * StCcx / endT;
-                MatrSpettri[i, 0] = agx * Se;
-                MatrSpettri[i, 1] = agCc;
-                MatrSpettri[i, 2] = StCcx;
-                MatrSpettri[i, 3] = endT;
+                Sa = agx * Sartx * etax * F0x / qfatt;
+                SaTd = agx * Sartx * (etax / qfatt) * F0x * Tcx / Tdx;
+                MatrSpettri[i, 0] = agx * Sartx;
+                MatrSpettri[i, 1] = Tbx;
+                MatrSpettri[i, 2] = Tcx;
+                MatrSpettri[i, 3] = Tdx;
                 MatrSpettri[i, 4] = Sa;
                 MatrSpettri[i, 5] = SaTd;
 
@@ -172,7 +167,7 @@ namespace MappeSismiche
         }
         public double Tb_gen(double Tcx)
         {
-            return (double)Tcx / 3;
+            return Tcx / 3;
         }
         public double Td_gen(double agg)
         {
@@ -258,7 +253,6 @@ namespace MappeSismiche
             double eta;
             CatTerr = ParCalcolo.CatTerr;
             eta = ParCalcolo.eta;
-            Cc_gen(CatTerr, Tcstar);
             Tc = Tc_gen(CatTerr, Tcstar);
             Tb = Tb_gen(Tc);
             Td = Td_gen(agg);
@@ -273,16 +267,16 @@ namespace MappeSismiche
                 {
                     MessageBox.Show("Attenzione! q<1"); return 0;
                 }
-                eta = 1 / (double)qfatt;
+                eta = 1 / qfatt;
             }
 
             double Adim;
             Adim = agg * Sartx * eta * F0;
             // Rising branch: at T=0 it gives ag*S, and at T=Tb it reaches the plateau Adim.
-            if (T <= Tb) Sed = Adim * ((double)T / Tb + 1 / (eta * F0) * (1 - (double)T / Tb));
+            if (T <= Tb) Sed = Adim * (T / Tb + 1 / (eta * F0) * (1 - T / Tb));
             if (T > Tb && T <= Tc) Sed = Adim;
-            if (T > Tc && T <= Td) Sed = Adim * Tc / (double)T;
-            if (T > Td) Sed = Adim * Tc * Td / (double)(T * T);
+            if (T > Tc && T <= Td) Sed = Adim * Tc / T;
+            if (T > Td) Sed = Adim * Tc * Td / (T * T);
             if (elastico == false) Sed = Math.Max(Sed, 0.2 * agg);
             return Sed;
 
@@ -340,15 +334,15 @@ namespace MappeSismiche
                 {
                     MessageBox.Show("Attenzione! q<1"); return 0;
                 }
-                eta = 1 / (double)qfatt;
+                eta = 1 / qfatt;
             }
 
             double Adim;
             Adim = agg * Sartx * eta * F0Cc;
-            if (T <= Tb) Sed = Adim * ((double)T / Tb + 1 / (eta * F0Cc) * (1 - (double)T / Tb));
+            if (T <= Tb) Sed = Adim * (T / Tb + 1 / (eta * F0Cc) * (1 - T / Tb));
             if (T > Tb && T <= Tc) Sed = Adim;
-            if (T > Tc && T <= Td) Sed = Adim * Tc / (double)T;
-            if (T > Td) Sed = Adim * Tc * Td / (double)(T * T);
+            if (T > Tc && T <= Td) Sed = Adim * Tc / T;
+            if (T > Td) Sed = Adim * Tc * Td / (T * T);
             // The 0.2*ag floor applies only to SLC here.
             if (elastico == false && nspettro>2) Sed = Math.Max(Sed, 0.2 * agg);
             return Sed;
@@ -406,11 +400,6 @@ namespace MappeSismiche
 
             Adim = agg * (Ss * St) * eta * SsCc;
 
-            Tb = 0.05;
-            Tc = 0.15;
-            Td = 1;
-
-            qfatt = ParCalcolo.q;
             qfatt = 1;
             if (elastico == false)
             {
@@ -418,7 +407,7 @@ namespace MappeSismiche
                 {
                     MessageBox.Show("Attenzione! q<1"); return 0;
                 }
-                eta = 1 / (double)qfatt;
+                eta = 1 / qfatt;
             }
 
             if (T < 0)
@@ -427,10 +416,10 @@ namespace MappeSismiche
             }
             else
             {
-                if (T <= Tb) Sed = Adim * ((double)T / Tb + 1 / (eta * SsCc) * (1 - (double)T / Tb));
+                if (T <= Tb) Sed = Adim * (T / Tb + 1 / (eta * SsCc) * (1 - T / Tb));
                 if (T > Tb && T <= Tc) Sed = Adim;
-                if (T > Tc && T <= Td) Sed = Adim * Tc / (double)T;
-                if (T > Td) Sed = Adim * Tc * Td / (double)(T * T);
+                if (T > Tc && T <= Td) Sed = Adim * Tc / T;
+                if (T > Td) Sed = Adim * Tc * Td / (T * T);
             }
 
             return Sed;
