@@ -73,7 +73,7 @@ namespace MappeSismiche
         {
             double[] Ct = new double[] { 1, 1, 1, 1};
             double[] Ss_parz = new double[] { 1, 1, 1, 1 };
-            double ag = 1, aM = 1;
+            double Ss_min = 1, Ss_max = 1;
             double[] _F0 = new double[4];
             for (int i = 0; i < 4; i++) _F0[i] = F0[i];
             // When tipo_dati is 1, measured rsl_F0 values greater than zero replace the hazard F0
@@ -92,49 +92,49 @@ namespace MappeSismiche
                     Ss_parz[1] = 1.4 - 0.4 * _F0[1] * AgSLD;
                     Ss_parz[2] = 1.4 - 0.4 * _F0[2] * AgSLV;
                     Ss_parz[3] = 1.4 - 0.4 * _F0[3] * AgSLC;
-                    ag = 1;
-                    aM = 1.2;
+                    Ss_min = 1;
+                    Ss_max = 1.2;
                     break;
                 case 3:
                     Ss_parz[0] = 1.7 - 0.6 * _F0[0] * AgSLO;
                     Ss_parz[1] = 1.7 - 0.6 * _F0[1] * AgSLD;
                     Ss_parz[2] = 1.7 - 0.6 * _F0[2] * AgSLV;
                     Ss_parz[3] = 1.7 - 0.6 * _F0[3] * AgSLC;
-                    ag = 1;
-                    aM = 1.5;
+                    Ss_min = 1;
+                    Ss_max = 1.5;
                     break;
                 case 4:
                     Ss_parz[0] = 2.4 - 1.5 * _F0[0] * AgSLO;
                     Ss_parz[1] = 2.4 - 1.5 * _F0[1] * AgSLD;
                     Ss_parz[2] = 2.4 - 1.5 * _F0[2] * AgSLV;
                     Ss_parz[3] = 2.4 - 1.5 * _F0[3] * AgSLC;
-                    ag = 0.9;
-                    aM = 1.8;
+                    Ss_min = 0.9;
+                    Ss_max = 1.8;
                     break;
                 case 5:
                     Ss_parz[0] = 2.0 - 1.1 * _F0[0] * AgSLO;
                     Ss_parz[1] = 2.0 - 1.1 * _F0[1] * AgSLD;
                     Ss_parz[2] = 2.0 - 1.1 * _F0[2] * AgSLV;
                     Ss_parz[3] = 2.0 - 1.1 * _F0[3] * AgSLC;
-                    ag = 1;
-                    aM = 1.6;
+                    Ss_min = 1;
+                    Ss_max = 1.6;
                     break;
-                // For any CatTerr outside 2 to 5, Ss_parz, ag and aM all stay at 1, so every Ss
-                // becomes 1.
+                // For any CatTerr outside 2 to 5, Ss_parz, Ss_min and Ss_max all stay at 1, so
+                // every Ss becomes 1.
                 default:
                     break;
             }
-            // Ss is clamped between the category's lower bound ag and upper bound aM. Example:
-            // category 3 with F0 = 2.72 and ag = 0.091 gives 1.7 - 0.6*0.2475 = 1.55, which is
-            // then capped at 1.5.
-            Ct[0] = Math.Max(ag, Ss_parz[0]);
-            Ct[0] = Math.Min(aM, Ct[0]);
-            Ct[1] = Math.Max(ag, Ss_parz[1]);
-            Ct[1] = Math.Min(aM, Ct[1]);
-            Ct[2] = Math.Max(ag, Ss_parz[2]);
-            Ct[2] = Math.Min(aM, Ct[2]);
-            Ct[3] = Math.Max(ag, Ss_parz[3]);
-            Ct[3] = Math.Min(aM, Ct[3]);
+            // Ss is clamped between the category's bounds Ss_min and Ss_max. Example: category 3
+            // with F0 = 2.72 and ag = 0.091 gives 1.7 - 0.6*0.2475 = 1.55, which is then capped
+            // at 1.5.
+            Ct[0] = Math.Max(Ss_min, Ss_parz[0]);
+            Ct[0] = Math.Min(Ss_max, Ct[0]);
+            Ct[1] = Math.Max(Ss_min, Ss_parz[1]);
+            Ct[1] = Math.Min(Ss_max, Ct[1]);
+            Ct[2] = Math.Max(Ss_min, Ss_parz[2]);
+            Ct[2] = Math.Min(Ss_max, Ct[2]);
+            Ct[3] = Math.Max(Ss_min, Ss_parz[3]);
+            Ct[3] = Math.Min(Ss_max, Ct[3]);
 
             Ss[0] = Ct[0];
             Ss[1] = Ct[1];
