@@ -32,25 +32,10 @@ namespace MappeSismiche
 
             // Zero or negative decimals give "0", a pattern with no fractional part.
             if (numdec <= 0) return "0";
-            string virgola = "";
 
-            double pi = Math.PI;
-            string valpi = pi.ToString();
-            if (valpi.Contains(",")) virgola = ",";
-            if (valpi.Contains(".")) virgola = ".";
-
-
-
-            System.Globalization.NumberFormatInfo nase;
-            nase = System.Globalization.CultureInfo.CurrentCulture.NumberFormat;
-
-            var decimali = nase.NumberDecimalSeparator;
-            var migliaia = nase.NumberGroupSeparator;
-
-            // Overwritten to "." whatever culture was detected, so the pattern is a custom numeric
-            // format where "." always means the decimal point. For example, numdec 3 gives
-            // "0.000".
-            virgola = ".";
+            // In a custom numeric format "." always means the decimal point, whatever the
+            // culture. For example, numdec 3 gives "0.000".
+            string virgola = ".";
             string final = "0" + virgola;
             for (int j = 0; j < numdec; j++)
             {
@@ -101,33 +86,6 @@ namespace MappeSismiche
             System.Globalization.NumberFormatInfo nase;
             nase = System.Globalization.CultureInfo.CurrentCulture.NumberFormat;
             double f = 0;
-
-
-            string decimali = nase.NumberDecimalSeparator;
-            string migliaia = nase.NumberGroupSeparator;
-
-            // The first-position lookups below are computed but not used, so text with both
-            // separators gets only the normalisation further down.
-            if (str.Contains(migliaia) && str.Contains(decimali) && migliaia != decimali)
-            {
-                
-                try
-                {
-                    char sep_migl = migliaia.ToCharArray()[0];
-                    char sep_dec = decimali.ToCharArray()[0];
-
-                    int primo_pos_migl= str.IndexOf(sep_migl);
-                    int primo_pos_decim =  str.IndexOf(sep_dec);
-
-                }
-                catch { }
-
-
-               
-
-            }
-
-
 
             try
             {
@@ -294,16 +252,11 @@ namespace MappeSismiche
         // funzione interpolazione esponenziale 
         public static double interpola_param_sismici(double p1, double p2, double Tr1, double Tr2, double Tr)
         {
-            double res = 0;
             double ln_p  = Math.Log(p1);
             double n = Math.Log(p2 / p1) / Math.Log(Tr2 / Tr1);
-            // k is not used in the result.
-            double k = 1.0/Math.Log(Tr2 / Tr1);
 
             // interpolazione esponenziale: la funzione exp permette di tornare a valori lineari 
-            res = Math.Exp(ln_p + n * Math.Log(Tr / Tr1));
-
-            return res;
+            return Math.Exp(ln_p + n * Math.Log(Tr / Tr1));
         }
 
         // funzione che passa da un vettore di valori (struttura) a una stringa
