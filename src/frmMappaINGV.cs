@@ -249,7 +249,7 @@ namespace MappeSismiche
 			return 1;
 		}
 
-		#region browser 1 WebVie2
+		#region browser 1 WebView2
 		/// <summary>
 		/// Waits up to 999 rounds of 10 ms for the CoreWebView2 to exist, since it is null until
 		/// initialisation ends. Returns 0 if it is still not ready.
@@ -274,8 +274,8 @@ namespace MappeSismiche
 				step = 1000;
 				wB1.NavigationCompleted -= WB1_NavigationCompleted;
 				wB1.NavigationCompleted += WB1_NavigationCompleted;
-				wB1.CoreWebView2.DOMContentLoaded -= CoreWebView2_DOMContentLoaded_2;
-				wB1.CoreWebView2.DOMContentLoaded += CoreWebView2_DOMContentLoaded_2;
+				wB1.CoreWebView2.DOMContentLoaded -= WB1_DOMContentLoaded;
+				wB1.CoreWebView2.DOMContentLoaded += WB1_DOMContentLoaded;
 				return 1;
 			}
 			catch (Exception ex)
@@ -343,8 +343,8 @@ namespace MappeSismiche
 				wB2.CoreWebView2.Navigate(link);
 				wB2.NavigationCompleted -= WB2_NavigationCompleted;
 				wB2.NavigationCompleted += WB2_NavigationCompleted;
-				wB2.CoreWebView2.DOMContentLoaded -= CoreWebView2_DOMContentLoaded_1;
-				wB2.CoreWebView2.DOMContentLoaded += CoreWebView2_DOMContentLoaded_1;
+				wB2.CoreWebView2.DOMContentLoaded -= WB2_DOMContentLoaded;
+				wB2.CoreWebView2.DOMContentLoaded += WB2_DOMContentLoaded;
 				return 1;
 			}
 			catch (Exception ex)
@@ -354,12 +354,12 @@ namespace MappeSismiche
 			status = "";
 			return 1;
 		}
-		private async void CoreWebView2_DOMContentLoaded_1(object sender, CoreWebView2DOMContentLoadedEventArgs e)
+		private async void WB2_DOMContentLoaded(object sender, CoreWebView2DOMContentLoadedEventArgs e)
 		{
 			status = "CoreWebView2_DOMContentLoaded";
 			status = "";
 		}
-		private async void CoreWebView2_DOMContentLoaded_2(object sender, CoreWebView2DOMContentLoadedEventArgs e)
+		private async void WB1_DOMContentLoaded(object sender, CoreWebView2DOMContentLoadedEventArgs e)
 		{
 			status = "CoreWebView2_DOMContentLoaded";
 			status = "";
@@ -764,7 +764,7 @@ namespace MappeSismiche
 		/// </summary>
 		public void calcola_parametri_sismici()
 		{
-			double val_f, val_i, x1, x2, y1;
+			double val_f, val_i, x1, x2, Trx;
 			int ind1, ind2, i;
 			double[] ag = new double[4];
 			// Agmin and Agmax are the ag values at the shortest and longest grid periods, columns
@@ -774,56 +774,56 @@ namespace MappeSismiche
 			ParametriSismici.Agmax = ParametriSismici.MatrixParSis[0, 8];
 			for (i = 0; i < 4; i++)
 			{
-				y1 = ParametriSismici.Tr[i];
-				if (y1 <= 30)
+				Trx = ParametriSismici.Tr[i];
+				if (Trx <= 30)
 				{
 					ag[i] = ParametriSismici.MatrixParSis[0, 0];
 					ParametriSismici.F0[i] = ParametriSismici.MatrixParSis[1, 0];
 					ParametriSismici.Tcstar[i] = ParametriSismici.MatrixParSis[2, 0];
 				}
-				if (y1 == 50)
+				if (Trx == 50)
 				{
 					ag[i] = ParametriSismici.MatrixParSis[0, 1];
 					ParametriSismici.F0[i] = ParametriSismici.MatrixParSis[1, 1];
 					ParametriSismici.Tcstar[i] = ParametriSismici.MatrixParSis[2, 1];
 				}
-				if (y1 == 72)
+				if (Trx == 72)
 				{
 					ag[i] = ParametriSismici.MatrixParSis[0, 2];
 					ParametriSismici.F0[i] = ParametriSismici.MatrixParSis[1, 2];
 					ParametriSismici.Tcstar[i] = ParametriSismici.MatrixParSis[2, 2];
 				}
-				if (y1 == 101)
+				if (Trx == 101)
 				{
 					ag[i] = ParametriSismici.MatrixParSis[0, 3];
 					ParametriSismici.F0[i] = ParametriSismici.MatrixParSis[1, 3];
 					ParametriSismici.Tcstar[i] = ParametriSismici.MatrixParSis[2, 3];
 				}
-				if (y1 == 140)
+				if (Trx == 140)
 				{
 					ag[i] = ParametriSismici.MatrixParSis[0, 4];
 					ParametriSismici.F0[i] = ParametriSismici.MatrixParSis[1, 4];
 					ParametriSismici.Tcstar[i] = ParametriSismici.MatrixParSis[2, 4];
 				}
-				if (y1 == 201)
+				if (Trx == 201)
 				{
 					ag[i] = ParametriSismici.MatrixParSis[0, 5];
 					ParametriSismici.F0[i] = ParametriSismici.MatrixParSis[1, 5];
 					ParametriSismici.Tcstar[i] = ParametriSismici.MatrixParSis[2, 5];
 				}
-				if (y1 == 475)
+				if (Trx == 475)
 				{
 					ag[i] = ParametriSismici.MatrixParSis[0, 6];
 					ParametriSismici.F0[i] = ParametriSismici.MatrixParSis[1, 6];
 					ParametriSismici.Tcstar[i] = ParametriSismici.MatrixParSis[2, 6];
 				}
-				if (y1 == 975)
+				if (Trx == 975)
 				{
 					ag[i] = ParametriSismici.MatrixParSis[0, 7];
 					ParametriSismici.F0[i] = ParametriSismici.MatrixParSis[1, 7];
 					ParametriSismici.Tcstar[i] = ParametriSismici.MatrixParSis[2, 7];
 				}
-				if (y1 >= 2475)
+				if (Trx >= 2475)
 				{
 					ag[i] = ParametriSismici.MatrixParSis[0, 8];
 					ParametriSismici.F0[i] = ParametriSismici.MatrixParSis[1, 8];
@@ -831,117 +831,117 @@ namespace MappeSismiche
 				}
 				ParametriSismici.Agmax = ParametriSismici.MatrixParSis[0, 8];
 				//da 30 a 2475
-				if (y1 > 30 && y1 < 50)
+				if (Trx > 30 && Trx < 50)
 				{
 					ind1 = 0; ind2 = 1;
 					val_f = ParametriSismici.MatrixParSis[0, ind1];
 					val_i = ParametriSismici.MatrixParSis[0, ind2];
 					x1 = 30; x2 = 50;
-					ag[i] = interpola(val_f, val_i, x1, x2, y1);
+					ag[i] = interpola(val_f, val_i, x1, x2, Trx);
 					val_f = ParametriSismici.MatrixParSis[1, ind1];
 					val_i = ParametriSismici.MatrixParSis[1, ind2];
-					ParametriSismici.F0[i] = interpola(val_f, val_i, x1, x2, y1);
+					ParametriSismici.F0[i] = interpola(val_f, val_i, x1, x2, Trx);
 					val_f = ParametriSismici.MatrixParSis[2, ind1];
 					val_i = ParametriSismici.MatrixParSis[2, ind2];
-					ParametriSismici.Tcstar[i] = interpola(val_f, val_i, x1, x2, y1);
+					ParametriSismici.Tcstar[i] = interpola(val_f, val_i, x1, x2, Trx);
 				}
-				if (y1 > 50 && y1 < 72)
+				if (Trx > 50 && Trx < 72)
 				{
 					ind1 = 1; ind2 = 2;
 					val_f = ParametriSismici.MatrixParSis[0, ind1];
 					val_i = ParametriSismici.MatrixParSis[0, ind2];
 					x1 = 50; x2 = 72;
-					ag[i] = interpola(val_f, val_i, x1, x2, y1);
+					ag[i] = interpola(val_f, val_i, x1, x2, Trx);
 					val_f = ParametriSismici.MatrixParSis[1, ind1];
 					val_i = ParametriSismici.MatrixParSis[1, ind2];
-					ParametriSismici.F0[i] = interpola(val_f, val_i, x1, x2, y1);
+					ParametriSismici.F0[i] = interpola(val_f, val_i, x1, x2, Trx);
 					val_f = ParametriSismici.MatrixParSis[2, ind1];
 					val_i = ParametriSismici.MatrixParSis[2, ind2];
-					ParametriSismici.Tcstar[i] = interpola(val_f, val_i, x1, x2, y1);
+					ParametriSismici.Tcstar[i] = interpola(val_f, val_i, x1, x2, Trx);
 				}
-				if (y1 > 72 && y1 < 101)
+				if (Trx > 72 && Trx < 101)
 				{
 					ind1 = 2; ind2 = 3;
 					val_f = ParametriSismici.MatrixParSis[0, ind1];
 					val_i = ParametriSismici.MatrixParSis[0, ind2];
 					x1 = 72; x2 = 101;
-					ag[i] = interpola(val_f, val_i, x1, x2, y1);
+					ag[i] = interpola(val_f, val_i, x1, x2, Trx);
 					val_f = ParametriSismici.MatrixParSis[1, ind1];
 					val_i = ParametriSismici.MatrixParSis[1, ind2];
-					ParametriSismici.F0[i] = interpola(val_f, val_i, x1, x2, y1);
+					ParametriSismici.F0[i] = interpola(val_f, val_i, x1, x2, Trx);
 					val_f = ParametriSismici.MatrixParSis[2, ind1];
 					val_i = ParametriSismici.MatrixParSis[2, ind2];
-					ParametriSismici.Tcstar[i] = interpola(val_f, val_i, x1, x2, y1);
+					ParametriSismici.Tcstar[i] = interpola(val_f, val_i, x1, x2, Trx);
 				}
-				if (y1 > 101 && y1 < 140)
+				if (Trx > 101 && Trx < 140)
 				{
 					ind1 = 3; ind2 = 4;
 					val_f = ParametriSismici.MatrixParSis[0, ind1];
 					val_i = ParametriSismici.MatrixParSis[0, ind2];
 					x1 = 101; x2 = 140;
-					ag[i] = interpola(val_f, val_i, x1, x2, y1);
+					ag[i] = interpola(val_f, val_i, x1, x2, Trx);
 					val_f = ParametriSismici.MatrixParSis[1, ind1];
 					val_i = ParametriSismici.MatrixParSis[1, ind2];
-					ParametriSismici.F0[i] = interpola(val_f, val_i, x1, x2, y1);
+					ParametriSismici.F0[i] = interpola(val_f, val_i, x1, x2, Trx);
 					val_f = ParametriSismici.MatrixParSis[2, ind1];
 					val_i = ParametriSismici.MatrixParSis[2, ind2];
-					ParametriSismici.Tcstar[i] = interpola(val_f, val_i, x1, x2, y1);
+					ParametriSismici.Tcstar[i] = interpola(val_f, val_i, x1, x2, Trx);
 				}
-				if (y1 > 140 && y1 < 201)
+				if (Trx > 140 && Trx < 201)
 				{
 					ind1 = 4; ind2 = 5;
 					val_f = ParametriSismici.MatrixParSis[0, ind1];
 					val_i = ParametriSismici.MatrixParSis[0, ind2];
 					x1 = 140; x2 = 201;
-					ag[i] = interpola(val_f, val_i, x1, x2, y1);
+					ag[i] = interpola(val_f, val_i, x1, x2, Trx);
 					val_f = ParametriSismici.MatrixParSis[1, ind1];
 					val_i = ParametriSismici.MatrixParSis[1, ind2];
-					ParametriSismici.F0[i] = interpola(val_f, val_i, x1, x2, y1);
+					ParametriSismici.F0[i] = interpola(val_f, val_i, x1, x2, Trx);
 					val_f = ParametriSismici.MatrixParSis[2, ind1];
 					val_i = ParametriSismici.MatrixParSis[2, ind2];
-					ParametriSismici.Tcstar[i] = interpola(val_f, val_i, x1, x2, y1);
+					ParametriSismici.Tcstar[i] = interpola(val_f, val_i, x1, x2, Trx);
 				}
-				if (y1 > 201 && y1 < 475)
+				if (Trx > 201 && Trx < 475)
 				{
 					ind1 = 5; ind2 = 6;
 					val_f = ParametriSismici.MatrixParSis[0, ind1];
 					val_i = ParametriSismici.MatrixParSis[0, ind2];
 					x1 = 201; x2 = 475;
-					ag[i] = interpola(val_f, val_i, x1, x2, y1);
+					ag[i] = interpola(val_f, val_i, x1, x2, Trx);
 					val_f = ParametriSismici.MatrixParSis[1, ind1];
 					val_i = ParametriSismici.MatrixParSis[1, ind2];
-					ParametriSismici.F0[i] = interpola(val_f, val_i, x1, x2, y1);
+					ParametriSismici.F0[i] = interpola(val_f, val_i, x1, x2, Trx);
 					val_f = ParametriSismici.MatrixParSis[2, ind1];
 					val_i = ParametriSismici.MatrixParSis[2, ind2];
-					ParametriSismici.Tcstar[i] = interpola(val_f, val_i, x1, x2, y1);
+					ParametriSismici.Tcstar[i] = interpola(val_f, val_i, x1, x2, Trx);
 				}
-				if (y1 > 475 && y1 < 975)
+				if (Trx > 475 && Trx < 975)
 				{
 					ind1 = 6; ind2 = 7;
 					val_f = ParametriSismici.MatrixParSis[0, ind1];
 					val_i = ParametriSismici.MatrixParSis[0, ind2];
 					x1 = 475; x2 = 975;
-					ag[i] = interpola(val_f, val_i, x1, x2, y1);
+					ag[i] = interpola(val_f, val_i, x1, x2, Trx);
 					val_f = ParametriSismici.MatrixParSis[1, ind1];
 					val_i = ParametriSismici.MatrixParSis[1, ind2];
-					ParametriSismici.F0[i] = interpola(val_f, val_i, x1, x2, y1);
+					ParametriSismici.F0[i] = interpola(val_f, val_i, x1, x2, Trx);
 					val_f = ParametriSismici.MatrixParSis[2, ind1];
 					val_i = ParametriSismici.MatrixParSis[2, ind2];
-					ParametriSismici.Tcstar[i] = interpola(val_f, val_i, x1, x2, y1);
+					ParametriSismici.Tcstar[i] = interpola(val_f, val_i, x1, x2, Trx);
 				}
-				if (y1 > 975 && y1 < 2475)
+				if (Trx > 975 && Trx < 2475)
 				{
 					ind1 = 7; ind2 = 8;
 					val_f = ParametriSismici.MatrixParSis[0, ind1];
 					val_i = ParametriSismici.MatrixParSis[0, ind2];
 					x1 = 975; x2 = 2475;
-					ag[i] = interpola(val_f, val_i, x1, x2, y1);
+					ag[i] = interpola(val_f, val_i, x1, x2, Trx);
 					val_f = ParametriSismici.MatrixParSis[1, ind1];
 					val_i = ParametriSismici.MatrixParSis[1, ind2];
-					ParametriSismici.F0[i] = interpola(val_f, val_i, x1, x2, y1);
+					ParametriSismici.F0[i] = interpola(val_f, val_i, x1, x2, Trx);
 					val_f = ParametriSismici.MatrixParSis[2, ind1];
 					val_i = ParametriSismici.MatrixParSis[2, ind2];
-					ParametriSismici.Tcstar[i] = interpola(val_f, val_i, x1, x2, y1);
+					ParametriSismici.Tcstar[i] = interpola(val_f, val_i, x1, x2, Trx);
 				}
 			}
 			// ag is collected in a local array because each limit state has its own named field,
