@@ -75,8 +75,7 @@ namespace MappeSismiche
 				string[] args2 = args_xx.Split('|');
 				if (modetest)
 				{
-					int x = args2.Length;
-					MessageBox.Show((x).ToString());
+					MessageBox.Show(args2.Length.ToString());
 				}
 				if (args2.Length >= 1)
 				{
@@ -127,12 +126,6 @@ namespace MappeSismiche
 				{
 					this.Text = this.Text + "  - versione light/demo ";
 				}
-				string x1 = (args_xx + "\n\n");
-				foreach (string i in args2)
-				{
-					x1 = x1 + "- " + i + "\n";
-				}
-				x1 = x1 + "PathDest : " + PathDest;
 				// The project file is read only when both folder and name survived the checks
 				// above. A read failure keeps the values already loaded and shows a warning.
 				if (PathDest != "" && FileNameDest != "")
@@ -161,7 +154,6 @@ namespace MappeSismiche
 		{
 			string path1 = @"F:/progetti/sw/MappeSismiche/bin/Release/MappeSismiche.exe";
 			if (File.Exists(path1) == false) return;
-			Process[] pr = Process.GetProcesses();
 			bool eseguibiloaperto = false;
 			foreach (Process prr in Process.GetProcesses())
 			{
@@ -175,7 +167,6 @@ namespace MappeSismiche
 				try
 				{
 					string path2 = @"C:/Program Files (x86)/briradex/IxraVel/temp";
-					string filedati0 = Path.Combine(path2, "ParSism_temp.xml");
 					p.StartInfo.FileName = path1;
 					p.StartInfo.Arguments = path2 + "|ParSism_temp.xml" + "|Legno" + "|AUTH_CODE_PLACEHOLDER";
 					p.StartInfo.UseShellExecute = false;
@@ -183,7 +174,6 @@ namespace MappeSismiche
 					p.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
 					p.StartInfo.CreateNoWindow = false;
 					p.Start();
-					string filedati1 = Path.Combine(path2, "ParaSism_data.xml");
 				}
                 catch (Exception ex)
                 {
@@ -271,7 +261,6 @@ namespace MappeSismiche
 					return 0;
 				}
 				wB1.CoreWebView2.Navigate(link);
-				step = 1000;
 				wB1.NavigationCompleted -= WB1_NavigationCompleted;
 				wB1.NavigationCompleted += WB1_NavigationCompleted;
 				wB1.CoreWebView2.DOMContentLoaded -= WB1_DOMContentLoaded;
@@ -770,7 +759,6 @@ namespace MappeSismiche
 			// Agmin and Agmax are the ag values at the shortest and longest grid periods, columns
 			// 0 and 8.
 			ParametriSismici.Agmin = ParametriSismici.MatrixParSis[0, 0];
-			ParametriSismici.Agmin = ParametriSismici.MatrixParSis[0, 0];
 			ParametriSismici.Agmax = ParametriSismici.MatrixParSis[0, 8];
 			for (i = 0; i < 4; i++)
 			{
@@ -1122,7 +1110,7 @@ namespace MappeSismiche
 				// literal; for example, a'b becomes a\'b.
 				string safe_value = (value_set ?? "").Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n");
 				string script_str = "document.getElementById('" + id + "').innerText='" + safe_value + "'";
-				string script_ret = await wB1.ExecuteScriptAsync(script_str);
+				await wB1.ExecuteScriptAsync(script_str);
 			}
 			catch (Exception) {
 				MessageBox.Show("Impossibile aggiornare i dati html della pagina 1", "update mappe", MessageBoxButtons.OK,MessageBoxIcon.Error); }
@@ -1134,7 +1122,7 @@ namespace MappeSismiche
 				// Same escaping as WB1_update_element, applied to the wB2 page.
 				string safe_value = (value_set ?? "").Replace("\\", "\\\\").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n");
 				string script_str = "document.getElementById('" + id + "').innerText='" + safe_value + "'";
-				string script_ret = await wB2.ExecuteScriptAsync(script_str);
+				await wB2.ExecuteScriptAsync(script_str);
 			}
 			catch (Exception) {
 				MessageBox.Show("Impossibile aggiornare i dati html della pagina 1", "update mappe", MessageBoxButtons.OK, MessageBoxIcon.Error); }
@@ -1363,7 +1351,6 @@ namespace MappeSismiche
 					carica_googlemap("", 1);
 					break;
 				case "latitudine":
-					clFunctionsGen.kf_format_str_number(e.item.Value.ToString());
 					val = Double.Parse(clFunctionsGen.kf_format_str_number(e.item.Value.ToString()));
 					ParametriSismici.latitudine = val;
 					carica_googlemap("", 1);
